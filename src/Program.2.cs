@@ -1,4 +1,6 @@
 using IniParser;
+using IniParser.Exceptions;
+using IniParser.Model;
 using Meebey.SmartIrc4net;
 using System;
 using System.Collections.Generic;
@@ -56,6 +58,7 @@ namespace BattleBot3
             gametypesList = new List<Gametype>();
             serversList = new List<Server>();
             playersList = new List<Player>();
+            captainsList = new List<Player>();
             BATTLEBOT_VERSION_NUMBER = "v3.4";
             BATTLEBOT_HOME_URL = "http://pickupbot.example/BattleBot/";
             FORMAT_BOLD = '\u0002';
@@ -175,7 +178,7 @@ namespace BattleBot3
                     voteCount.IncVotes();
             }
             // Order by votes descending
-            var orderedVotes = voteCounts.OrderBy(vote => vote.votes);
+            IEnumerable<MapvoteCountStruct> orderedVotes = voteCounts.OrderBy(vote => vote.votes);
             orderedVotes = orderedVotes.Reverse();
             // See map list
             string top1 = "", top2 = "", top3 = "";
@@ -3093,7 +3096,8 @@ namespace BattleBot3
                 foreach (KeyData key in settings["bans"])
                 {
                     string expiryDate = "exp. " + new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(key.Value.ToString())).ToString();
-                    if (new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(key.Value.ToString())) < DateTime.Now) expiryDate = "EXPIRED";
+                    if (int.Parse(key.Value.ToString()) == 0) expiryDate = "permanent";
+                    else if (new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(key.Value.ToString())) < DateTime.Now) expiryDate = "EXPIRED";
                     mainForm.bansList.Items.Add(key.KeyName + " -- " + expiryDate);
                 }
             }));
@@ -3213,6 +3217,7 @@ namespace BattleBot3
             rnumgen = new Random(DateTime.Now.Millisecond);
             // Initialise main variables
             InitialiseConfigFiles();
+            UpdateMainForm();
             WriteToStatusWindow("Welcome to BattleBot " + BATTLEBOT_VERSION_NUMBER + ". All settings loaded. Click 'connect' on the Bot Settings tab to connect to IRC.");
             return;
         }
@@ -3322,7 +3327,7 @@ namespace BattleBot3
         }
         private static void mainCon_OnKick(object sender, KickEventArgs e)
         {
-            CheckPlayerLeft(e.Data.Nick);
+            CheckPlayerLeft(e.Whom);
         }
         private static void mainCon_OnPart(object sender, PartEventArgs e)
         {

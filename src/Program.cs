@@ -19,6 +19,37 @@ namespace BattleBot3
 		}
 		public void IncVotes() { this.votes++; }
 	}
+
+	/// <summary>
+	/// One position of a gametype and how many of it each team has.
+	/// </summary>
+	public class PositionStruct
+	{
+		public string position { get; private set; }
+		public int numberOf { get; set; }
+
+		public PositionStruct(string position, int numberOf)
+		{
+			this.position = position;
+			this.numberOf = numberOf;
+		}
+		public override string ToString() { return this.position; }
+	}
+
+	/// <summary>
+	/// A tip, and whether the current settings let it be shown.
+	/// </summary>
+	public class TipStruct
+	{
+		public string tip { get; private set; }
+		public bool useThis { get; private set; }
+
+		public TipStruct(string tip, bool useThis)
+		{
+			this.tip = tip;
+			this.useThis = useThis;
+		}
+	}
 	
 	
 	public class IrcEventArgsClone2
