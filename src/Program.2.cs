@@ -1636,8 +1636,8 @@ namespace BattleBot3
                     return;
                 }
             }
-            ClearPickup();
             if (clearPickupTimer != null) clearPickupTimer.Stop();
+            ClearPickup();
             foreach (string channel in mainCon.GetChannels())
             {
                 if (e.Data.Nick != nick) SendChannelMessage("The pickup was cancelled by " + e.Data.Nick + ".", channel, Priority.AboveMedium);

@@ -311,9 +311,14 @@ namespace Meebey.SmartIrc4net
 			{
 				lock (sendLock)
 				{
-					if (quitting || !AutoReconnect) return false;
-					Monitor.Wait(sendLock, ReconnectWait);
-					if (quitting || !AutoReconnect) return false;
+					DateTime end = DateTime.UtcNow.AddMilliseconds(ReconnectWait);
+					while (true)
+					{
+						if (quitting || !AutoReconnect) return false;
+						int left = (int)(end - DateTime.UtcNow).TotalMilliseconds;
+						if (left <= 0) break;
+						Monitor.Wait(sendLock, left);
+					}
 				}
 				try
 				{
