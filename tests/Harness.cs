@@ -208,7 +208,12 @@ namespace BattleBot3.Tests
 
 		public void Click(Button button)
 		{
-			Assert.True(Press(button).AsyncWaitHandle.WaitOne(40000), "The window did not answer");
+			Done(Press(button));
+		}
+
+		public static void Done(IAsyncResult pressed)
+		{
+			Assert.True(pressed.AsyncWaitHandle.WaitOne(40000), "The window did not answer");
 		}
 
 		/// <summary>
@@ -261,6 +266,12 @@ namespace BattleBot3.Tests
 			p4 = bot.Players[3];
 			foreach (KeyValuePair<string, string> setting in baseline) Program.settings["main"][setting.Key] = setting.Value;
 			foreach (IrcUser user in bot.Players.Concat(new[] { op })) user.Mark();
+		}
+
+		protected void Rejoin(params IrcUser[] players)
+		{
+			foreach (IrcUser player in players) player.Join();
+			Bot.Until(() => players.All(player => Program.playersList.ToList().Any(known => known.nick == player.Nick)));
 		}
 
 		/// <summary>
