@@ -290,6 +290,7 @@ namespace BattleBot3.Tests
 
 		public void Dispose()
 		{
+			op.Send("MODE #pickup -m");
 			if (Program.currentGame == null) return;
 			op.Say("!admin cancel");
 			op.Wait("The pickup was cancelled by opper.");
