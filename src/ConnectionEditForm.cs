@@ -101,7 +101,7 @@ namespace BattleBot3
 			this.label5.Location =  new System.Drawing.Point(12, 113);
 			this.label5.Name =  "label5";
 			this.label5.TabIndex =  8;
-			this.label5.Text =  "Channels (comma separated):";
+			this.label5.Text =  "Channels:";
 			// 
 			// chansEditBox
 			// 

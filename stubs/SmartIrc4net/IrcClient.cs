@@ -32,8 +32,6 @@ namespace Meebey.SmartIrc4net
 			public bool IsOp;
 		}
 
-		// A link silent this long is taken for dead (servers send PING far more often).
-		const int ReadTimeout = 300000;
 		// Wait before each attempt to connect again after the server closed the link.
 		const int ReconnectWait = 10000;
 		// How long Disconnect waits for the server to close the link after the client's side is shut.
@@ -123,7 +121,6 @@ namespace Meebey.SmartIrc4net
 				throw new CouldNotConnectException("Could not connect to " + host + ":" + port + ": " + e.Message, e);
 			}
 			NetworkStream stream = client.GetStream();
-			stream.ReadTimeout = ReadTimeout;
 			Encoding encoding = new UTF8Encoding(false);
 			lock (stateLock)
 			{
