@@ -3097,7 +3097,7 @@ namespace BattleBot3
                 {
                     string expiryDate = "exp. " + new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(key.Value.ToString())).ToString();
                     if (int.Parse(key.Value.ToString()) == 0) expiryDate = "permanent";
-                    else if (new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(key.Value.ToString())) < DateTime.Now) expiryDate = "EXPIRED";
+                    else if (new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(key.Value.ToString())) < DateTime.UtcNow) expiryDate = "EXPIRED";
                     mainForm.bansList.Items.Add(key.KeyName + " -- " + expiryDate);
                 }
             }));

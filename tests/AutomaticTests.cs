@@ -9,11 +9,6 @@ namespace BattleBot3.Tests
 	{
 		public AutomaticTests(Bot bot) : base(bot) { }
 
-		Position Slot(string nick)
-		{
-			return Program.currentGame.positions.FirstOrDefault(position => position.player != null && position.player.nick == nick);
-		}
-
 		// Job 31: an unfilled pickup is cancelled after pickuptimeout.
 		[Fact]
 		public void UnfilledPickupTimesOut()

@@ -7,11 +7,6 @@ namespace BattleBot3.Tests
 	{
 		public CommandTests(Bot bot) : base(bot) { }
 
-		Position Slot(string nick)
-		{
-			return Program.currentGame.positions.FirstOrDefault(position => position.player != null && position.player.nick == nick);
-		}
-
 		// Job 10: !new starts a pickup with the sender as owner.
 		[Fact]
 		public void NewStartsPickupWithSenderAsOwner()

@@ -268,9 +268,20 @@ namespace BattleBot3.Tests
 			foreach (IrcUser user in bot.Players.Concat(new[] { op })) user.Mark();
 		}
 
+		/// <summary>
+		/// The current pickup's slot that holds the nick, or null.
+		/// </summary>
+		protected Position Slot(string nick)
+		{
+			return Program.currentGame.positions.FirstOrDefault(position => position.player != null && position.player.nick == nick);
+		}
+
 		protected void Rejoin(params IrcUser[] players)
 		{
-			foreach (IrcUser player in players) player.Join();
+			foreach (IrcUser player in players)
+			{
+				if (!Program.mainCon.IsJoined("#pickup", player.Nick)) player.Join();
+			}
 			Bot.Until(() => players.All(player => Program.playersList.ToList().Any(known => known.nick == player.Nick)));
 		}
 
