@@ -27,9 +27,9 @@ namespace BattleBot3.Tests
 			try
 			{
 				NewPickup(p1, p2, p3);
-				p2.Send("PART #pickup");
+				p2.Part();
 				Bot.Until(() => Slot("p2") == null);
-				p1.Send("PART #pickup");
+				p1.Part();
 				op.Wait("The owner of the pickup is now p3.");
 				Bot.Until(() => Slot("p1") == null);
 				op.Send("KICK #pickup p3");
@@ -56,6 +56,7 @@ namespace BattleBot3.Tests
 				p3.Wait("PRIVMSG p3 :Please do not repeat commands in quick succesion!");
 				foreach (string command in new[] { "!help", "!version", "!last", "!list gametypes", "!q" }) p4.Say(command);
 				op.Wait("KICK #pickup p4 :DO NOT FLOOD THE BOT! The bot will not respond for another 30 seconds.");
+				Bot.Until(() => !p4.InChannel);
 			}
 			finally
 			{
@@ -77,6 +78,7 @@ namespace BattleBot3.Tests
 					p2.Say(commands[i]);
 				}
 				op.Wait("KICK #pickup p2 :DO NOT FLOOD THE BOT! The bot will not respond for another 60 seconds.");
+				Bot.Until(() => !p2.InChannel);
 			}
 			finally
 			{
@@ -92,7 +94,7 @@ namespace BattleBot3.Tests
 			typeof(Program).GetMethod("tipsTimer_Elapsed", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { null, null });
 			op.Wait("PRIVMSG #pickup :Tip: ");
 			NewPickup(p1);
-			p4.Send("PART #pickup");
+			p4.Part();
 			Rejoin(p4);
 			p4.Wait("p4: A pickup is currently running in this channel: CTF on ??? (TBD). Type !join in #pickup to join in!");
 			bot.UI(() => bot.Form.showRaws.Checked = true);

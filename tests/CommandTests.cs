@@ -478,6 +478,7 @@ namespace BattleBot3.Tests
 				op.Say("!admin ban p4");
 				op.Wait("MODE #pickup +b p4");
 				op.Wait("KICK #pickup p4");
+				Bot.Until(() => !p4.InChannel);
 			}
 			finally
 			{

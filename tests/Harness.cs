@@ -19,6 +19,11 @@ namespace BattleBot3.Tests
 	{
 		static readonly Regex formatting = new Regex("\u0003[0-9]{0,2}(,[0-9]{1,2})?|[\u0002\u001F\u0016\u000F]");
 		public string Nick { get; private set; }
+		/// <summary>
+		/// Whether the server last told this client that it joined #pickup, rather than that it
+		/// left or was kicked.
+		/// </summary>
+		public bool InChannel { get; private set; }
 		StreamWriter writer;
 		List<string> lines = new List<string>();
 		int mark;
@@ -37,6 +42,8 @@ namespace BattleBot3.Tests
 					while ((line = reader.ReadLine()) != null)
 					{
 						if (line.StartsWith("PING")) Send("PONG" + line.Substring(4));
+						if (line.StartsWith(":" + nick + "!") && line.Contains(" JOIN ")) InChannel = true;
+						if ((line.StartsWith(":" + nick + "!") && line.Contains(" PART ")) || line.Contains(" KICK #pickup " + nick + " ")) InChannel = false;
 						lock (lines)
 						{
 							lines.Add(formatting.Replace(line, ""));
@@ -63,6 +70,12 @@ namespace BattleBot3.Tests
 			Mark();
 			Send("JOIN #pickup");
 			Wait(" 366 ");
+		}
+
+		public void Part()
+		{
+			Send("PART #pickup");
+			Bot.Until(() => !InChannel);
 		}
 
 		/// <summary>
@@ -154,7 +167,7 @@ namespace BattleBot3.Tests
 			Until(() => Program.mainCon.GetChannelUser("#pickup", "PickupBot").IsOp);
 			foreach (IrcUser player in Players)
 			{
-				if (!Program.mainCon.IsJoined("#pickup", player.Nick)) player.Join();
+				if (!player.InChannel) player.Join();
 			}
 			Until(() => Players.All(player => Program.playersList.ToList().Any(known => known.nick == player.Nick)));
 		}
@@ -280,7 +293,9 @@ namespace BattleBot3.Tests
 		{
 			foreach (IrcUser player in players)
 			{
-				if (!Program.mainCon.IsJoined("#pickup", player.Nick)) player.Join();
+				if (player.InChannel && Program.mainCon.IsJoined("#pickup", player.Nick)) continue;
+				Bot.Until(() => !player.InChannel && !Program.mainCon.IsJoined("#pickup", player.Nick));
+				player.Join();
 			}
 			Bot.Until(() => players.All(player => Program.playersList.ToList().Any(known => known.nick == player.Nick)));
 		}
