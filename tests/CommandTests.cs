@@ -315,8 +315,8 @@ namespace BattleBot3.Tests
 			waiting.Say("!pick p3");
 			waiting.Wait(waiting.Nick + ": It is not your turn to pick.");
 			picking.Say("!select 3");
-			op.Wait("MODE #pickup -m");
 			op.Wait("Now starting: TDM");
+			Bot.Until(() => !Program.mainCon.GetChannel("#pickup").Mode.Contains("m"));
 			Assert.Equal(first.teamID, Slot("p3").player.teamID);
 			Assert.Equal(second.teamID, Slot("p4").player.teamID);
 		}
@@ -434,7 +434,7 @@ namespace BattleBot3.Tests
 			p2.Wait("PRIVMSG p2 :hello there");
 			op.Say("!topic Pickups every night");
 			op.Wait("TOPIC #pickup :Pickups every night");
-			Assert.Equal("Pickups every night", bot.Ini("settings.ini")["topics"]["pickup"]);
+			Bot.Until(() => bot.Ini("settings.ini")["topics"]["pickup"] == "Pickups every night");
 			NewPickup(p1);
 			op.Say("!forceadd p2 d");
 			p2.Wait("You have been entered into the pickup as position Defence");
@@ -463,7 +463,7 @@ namespace BattleBot3.Tests
 				op.Say("!admin unban p4");
 				op.Wait("Ban removed for '127.0.0.1'.");
 			}
-			Assert.Null(bot.Ini("settings.ini")["bans"]["p4"]);
+			Bot.Until(() => bot.Ini("settings.ini")["bans"]["p4"] == null);
 			p4.Say("!status");
 			p4.Wait("There is no pickup running currently.");
 		}

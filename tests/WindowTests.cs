@@ -164,9 +164,7 @@ namespace BattleBot3.Tests
 				System.Threading.Thread.Sleep(2000);
 				op.Say("!admin ban p4");
 				op.Wait("p4 (127.0.0.1) has been banned permanently.");
-				string[] bans = Items(bot.Form.bansList);
-				Assert.Contains("p3 -- EXPIRED", bans);
-				Assert.Contains("p4 -- permanent", bans);
+				Bot.Until(() => Items(bot.Form.bansList).Contains("p3 -- EXPIRED") && Items(bot.Form.bansList).Contains("p4 -- permanent"));
 			}
 			finally
 			{
@@ -175,7 +173,7 @@ namespace BattleBot3.Tests
 				op.Say("!admin unban p3");
 				op.Wait("Ban removed for 'p3'.");
 			}
-			Assert.Empty(Items(bot.Form.bansList));
+			Bot.Until(() => Items(bot.Form.bansList).Length == 0);
 		}
 
 		// Job 8: the Current Pickup tab starts a pickup, force adds and force removes a player,
