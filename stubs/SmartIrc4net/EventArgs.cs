@@ -109,17 +109,15 @@ namespace Meebey.SmartIrc4net
 	}
 
 	/// <summary>
-	/// Data.Nick is the nick that kicked; Whom is the nick kicked out of Channel.
+	/// Data.Nick is the nick that kicked; Whom is the nick kicked out of Data.Channel.
 	/// </summary>
 	public class KickEventArgs : IrcEventArgs
 	{
-		internal KickEventArgs(IrcMessageData data, string channel, string whom) : base(data)
+		internal KickEventArgs(IrcMessageData data, string whom) : base(data)
 		{
-			Channel = channel;
 			Whom = whom;
 		}
 
-		public string Channel { get; private set; }
 		public string Whom { get; private set; }
 	}
 

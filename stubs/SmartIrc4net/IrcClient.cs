@@ -623,7 +623,7 @@ namespace Meebey.SmartIrc4net
 		void HandleKick(string nick, string host, string name, string whom, string reason)
 		{
 			lock (stateLock) Leave(name, whom);
-			OnKick?.Invoke(this, new KickEventArgs(new IrcMessageData(nick, host, name, reason), name, whom));
+			OnKick?.Invoke(this, new KickEventArgs(new IrcMessageData(nick, host, name, reason), whom));
 		}
 
 		void HandleQuit(string nick, string host, string reason)
