@@ -292,7 +292,7 @@ namespace BattleBot3
                     }
                 }
             }
-            if (command.StartsWith("!admin") && !mainCon.GetChannelUser(e.Data.Channel, e.Data.Nick).IsOp)
+            if (command.ToLower().StartsWith("!admin") && !mainCon.GetChannelUser(e.Data.Channel, e.Data.Nick).IsOp)
             {
                 SendChannelMessage(e.Data.Nick + ": Only channel operators may use the " + FormatUnderline("!admin") + " prefix.", e.Data.Channel, Priority.Low);
             }
@@ -305,7 +305,7 @@ namespace BattleBot3
                     long currentTime = (long)utc.TotalSeconds;
                     foreach (KeyData ban in settings["bans"])
                     {
-                        if (ban.KeyName.Replace('_', '-') == e.Data.Nick || ban.KeyName.Replace('_', '-') == mainCon.GetIrcUser(e.Data.Nick).Host)
+                        if (ban.KeyName == e.Data.Nick.Replace('-', '_') || ban.KeyName == mainCon.GetIrcUser(e.Data.Nick).Host.Replace('-', '_'))
                         {
                             if (long.Parse(ban.Value.ToString()) == 0 || long.Parse(ban.Value.ToString()) > currentTime)
                             {
@@ -681,7 +681,7 @@ namespace BattleBot3
                 SendChannelMessage(e.Data.Nick + ": The pickup is now filled. Sorry!", e.Data.Channel, Priority.Low);
                 return;
             }
-            if (parameters.Length < 2)
+            if (parameters.Length < 2 || parameters[1] == "")
             {
                 foreach (Position thisPos in currentGame.positions)
                 {
@@ -822,6 +822,7 @@ namespace BattleBot3
             currentGame = new Game(type, server, map, ownerObj, type.teamNumber);
             SendChannelMessage(e.Data.Nick + ": A " + type.name + " pickup has been started with you as owner.", e.Data.Channel, Priority.Low);
             if (clearPickupTimer != null) clearPickupTimer.Stop();
+            if (pickupTimeoutTimer != null) pickupTimeoutTimer.Stop();
             if (ConvertToSeconds(settings["main"]["pickuptimeout"]) > 0)
             {
                 pickupTimeoutTimer = new Timer(ConvertToSeconds(settings["main"]["pickuptimeout"]) * 1000);
@@ -839,7 +840,7 @@ namespace BattleBot3
             {
                 Command_Cancel(new string[1] { "cancel" }, true, new IrcEventArgsClone(nick, mainCon.GetChannels()[0]));
             }
-            catch (ArgumentOutOfRangeException)
+            catch (IndexOutOfRangeException)
             {
                 currentGame = null;
             }
@@ -1327,6 +1328,7 @@ namespace BattleBot3
                             SendChannelMessage("New player(s) needed to substitute afk/awol players! The current pickup is " + settings["main"]["lastpu"], chan, Priority.Low);
                         }
                     }
+                    lastNeedCommand = currentTime;
                 }
                 else
                 {
@@ -1439,6 +1441,11 @@ namespace BattleBot3
             if (!mainCon.GetChannelUser(e.Data.Channel, e.Data.Nick).IsOp && e.Data.Nick != nick)
             {
                 SendChannelMessage(e.Data.Nick + ": Only channel admins can do that.", e.Data.Channel, Priority.Low);
+                return;
+            }
+            if (!waitingForPick)
+            {
+                Command_Pick(parameters, true, e);
                 return;
             }
             if (parameters.Length < 2)
@@ -1569,7 +1576,7 @@ namespace BattleBot3
             bool wasFound = false;
             foreach (KeyData key in settings["bans"])
             {
-                if (key.KeyName.Replace('_', '-') == unbanned.nick)
+                if (key.KeyName == unbanned.nick.Replace('-', '_'))
                 {
                     wasFound = true;
                     break;
@@ -1584,7 +1591,7 @@ namespace BattleBot3
             wasFound = false;
             foreach (KeyData key in settings["bans"])
             {
-                if (key.KeyName.Replace('_', '-') == unbanned.hostmask)
+                if (key.KeyName == unbanned.hostmask.Replace('-', '_'))
                 {
                     wasFound = true;
                     break;
@@ -2413,6 +2420,7 @@ namespace BattleBot3
                     else
                     {
                         SendChannelMessage(FormatBold(FormatColor("The pickup is now ready to start! Captains: Get ready to pick your teams!", "07")), chan, Priority.BelowMedium);
+                        if (chan != mainCon.GetChannels()[0]) continue; // one start timer for all channels
                         System.Timers.Timer startPickupTimer = new System.Timers.Timer(5000);
                         startPickupTimer.AutoReset = false;
                         startPickupTimer.Elapsed += new ElapsedEventHandler(startPickupTimer_Elapsed);
@@ -2422,6 +2430,7 @@ namespace BattleBot3
                 else
                 {
                     SendChannelMessage(FormatBold(FormatColor("The pickup is now ready to start! Get ready!", "07")), chan, Priority.BelowMedium);
+                    if (chan != mainCon.GetChannels()[0]) continue; // one start timer for all channels
                     System.Timers.Timer startPickupTimer = new System.Timers.Timer(26500);
                     startPickupTimer.AutoReset = false;
                     startPickupTimer.Elapsed += new ElapsedEventHandler(startPickupTimer_Elapsed);
@@ -2612,17 +2621,6 @@ namespace BattleBot3
             settings["main"]["lastpu"] = "a " + currentGame.gametype.ToString() + " with " + currentGame.FilledSlots() + " players on " + DateTime.Now.ToLocalTime().ToString() + ". The server used was: " + currentGame.server.ToString() + ".";
             parser.SaveFile("settings.ini", settings);
             mainCon.SendDelay = 1650;
-            if (!(ConvertToSeconds(settings["main"]["minimumwait"]) > 0))
-            {
-                ClearPickup();
-            }
-            else
-            {
-                clearPickupTimer = new System.Timers.Timer(ConvertToSeconds(settings["main"]["minimumwait"]) * 1000);
-                clearPickupTimer.AutoReset = false;
-                clearPickupTimer.Elapsed += new ElapsedEventHandler(clearPickupTimer_Elapsed);
-                clearPickupTimer.Start();
-            }
             foreach (string channel in mainCon.GetChannels())
             {
                 SendChannelMessage(FormatBold("Now starting: " + FormatColor(currentGame.gametype.ToString() + " on " + currentGame.map, "06")), channel, Priority.AboveMedium);
@@ -2661,6 +2659,18 @@ namespace BattleBot3
             waitingForPick = false;
             UpdateCurrentPickup();
             UpdatePlayersList();
+            // The pickup is cleared last, as the lines above still read it.
+            if (!(ConvertToSeconds(settings["main"]["minimumwait"]) > 0))
+            {
+                ClearPickup();
+            }
+            else
+            {
+                clearPickupTimer = new System.Timers.Timer(ConvertToSeconds(settings["main"]["minimumwait"]) * 1000);
+                clearPickupTimer.AutoReset = false;
+                clearPickupTimer.Elapsed += new ElapsedEventHandler(clearPickupTimer_Elapsed);
+                clearPickupTimer.Start();
+            }
         }
         private static void clearPickupTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
@@ -3569,7 +3579,7 @@ namespace BattleBot3
         /// <param name="channel">Channel to send to</param>
         public static void SendChannelMessage(string message, string channel, Priority pri)
         {
-            for (int i = 0; i <= message.Length; i += 400)
+            for (int i = 0; i < message.Length; i += 400)
             {
                 // subtract the difference since the number of messages will not align to 400 long
                 SendServerMessage(Rfc2812.Privmsg(channel, message.Substring(i, (400 > (message.Length - i)) ? (message.Length - i) : 400)), pri);
@@ -3582,7 +3592,7 @@ namespace BattleBot3
         /// <param name="user">User to send to</param>
         public static void SendPrivateMessage(string message, string user, Priority pri)
         {
-            for (int i = 0; i <= message.Length; i += 400)
+            for (int i = 0; i < message.Length; i += 400)
             {
                 // subtract the difference since the number of messages will not align to 400 long
                 if (bool.Parse(settings["main"]["noticeplayers"])) SendServerMessage(Rfc2812.Notice(user, message.Substring(i, (400 > (message.Length - i)) ? (message.Length - i) : 400)), pri);
@@ -3591,7 +3601,7 @@ namespace BattleBot3
         }
         public static void SendNotice(string message, string destination, Priority pri)
         {
-            for (int i = 0; i <= message.Length; i += 400)
+            for (int i = 0; i < message.Length; i += 400)
             {
                 // subtract the difference since the number of messages will not align to 400 long
                 SendServerMessage(Rfc2812.Notice(destination, message.Substring(i, (400 > (message.Length - i)) ? (message.Length - i) : 400)), pri);

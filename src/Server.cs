@@ -36,6 +36,12 @@ namespace BattleBot3
 		
 		public void ChangeTo(string name, string address, string pass, bool adminApproved, string gametypes)
 		{
+			// A rename to the name of another server is refused, so that server is not overwritten.
+			if (this.name != name && Program.servers.Sections.ContainsSection(name))
+			{
+				Program.ThrowError("Invalid Server Name", "A server named '" + name + "' already exists.");
+				return;
+			}
 			this.address = address;
 			this.pass = pass;
 			this.adminApproved = adminApproved;
@@ -44,7 +50,8 @@ namespace BattleBot3
 
 			bool our = false;
 			// The section name is compared with the new name. If a section with that name already
-			// exists, its keys are overwritten in place and the old section stays behind.
+			// exists (this server's own, as a rename to another's is refused), its keys are
+			// overwritten in place.
 			foreach (IniParser.Model.SectionData Data in Program.servers.Sections)
 				if (Data.SectionName == name) { our = true; break; }
 			if (!our)
