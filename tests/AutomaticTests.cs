@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -9,12 +10,19 @@ namespace BattleBot3.Tests
 	{
 		public AutomaticTests(Bot bot) : base(bot) { }
 
-		// Job 31: an unfilled pickup is cancelled after pickuptimeout.
+		// Job 31: an unfilled pickup is cancelled after pickuptimeout, counted from its own start,
+		// not from that of a pickup cancelled before it.
 		[Fact]
 		public void UnfilledPickupTimesOut()
 		{
-			Program.settings["main"]["pickuptimeout"] = "3s";
+			Program.settings["main"]["pickuptimeout"] = "20s";
+			DateTime first = DateTime.Now;
+			p1.Say("!new CTF Local");
+			p1.Say("!cancel");
+			Thread.Sleep(8000);
 			NewPickup(p1);
+			Thread.Sleep(first.AddSeconds(23) - DateTime.Now);
+			Assert.NotNull(Program.currentGame);
 			op.Wait("The pickup timed out before it was filled.");
 			Assert.Null(Program.currentGame);
 		}

@@ -53,7 +53,8 @@ namespace BattleBot3.Tests
 			}
 		}
 
-		// Job 11: !join enters the sender at a position named by its first letter.
+		// Job 11: !join enters the sender at a position named by its first letter; an empty
+		// position (two spaces) takes a free one.
 		[Fact]
 		public void JoinEntersSenderAtPosition()
 		{
@@ -61,6 +62,8 @@ namespace BattleBot3.Tests
 			p2.Say("!join d");
 			p2.Wait("You have been entered into the pickup as position Defence");
 			Assert.Equal("Defence", Slot("p2").positionName);
+			p3.Say("!join  d");
+			p3.Wait("You have been entered into the pickup as position Attack");
 		}
 
 		// Job 11's refusals: no pickup, already in, unknown position, no free slot of a position.
@@ -248,10 +251,12 @@ namespace BattleBot3.Tests
 			Assert.NotNull(Program.currentGame);
 		}
 
-		// Job 21: !start starts a pickup before it is full when its layout makes balanced teams.
+		// Job 21: !start starts a pickup before it is full when its layout makes balanced teams;
+		// with no minimumwait the pickup is cleared once the teams are announced.
 		[Fact]
 		public void StartBeginsBalancedPickupBeforeFull()
 		{
+			Program.settings["main"]["minimumwait"] = "0";
 			NewPickup(p1, p2);
 			p1.Say("!go");
 			p1.Wait("The pickup is now ready to start! Get ready!");
@@ -495,6 +500,8 @@ namespace BattleBot3.Tests
 		{
 			NewPickup(p1);
 			p2.Say("!admin cancel");
+			p2.Wait("p2: Only channel operators may use the !admin prefix.");
+			p2.Say("!ADMIN cancel");
 			p2.Wait("p2: Only channel operators may use the !admin prefix.");
 			Assert.NotNull(Program.currentGame);
 			op.Say("!admin cancel");

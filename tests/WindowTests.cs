@@ -109,6 +109,19 @@ namespace BattleBot3.Tests
 			Assert.Equal("127.0.0.1:27962", bot.Ini("servers.ini")["Second"]["address"]);
 			Assert.Equal("CTF", bot.Ini("servers.ini")["Second"]["gametypes"]);
 
+			// A rename to another server's name is refused with an error box; neither changes.
+			bot.UI(() => bot.Form.serversList.SelectedItem = Program.serversList.First(server => server.name == "Second"));
+			IAsyncResult shown = bot.Press(bot.Form.serversEditButton);
+			ServerEditForm rename = (ServerEditForm)bot.Dialog(form => form is ServerEditForm);
+			bot.UI(() => rename.serverNameEditBox.Text = "Local");
+			IAsyncResult saved = bot.Press(rename.saveServerButton);
+			Form error = bot.Dialog(form => form.Text == "BattleBot v3 Error");
+			bot.UI(() => error.Close());
+			Bot.Done(saved);
+			Bot.Done(shown);
+			Assert.Equal("127.0.0.1:27960", bot.Ini("servers.ini")["Local"]["address"]);
+			Assert.Equal("127.0.0.1:27962", bot.Ini("servers.ini")["Second"]["address"]);
+
 			bot.UI(() => bot.Form.serversList.SelectedItem = Program.serversList.First(server => server.name == "Second"));
 			bot.Click(bot.Form.serversDeleteButton);
 			Assert.False(bot.Ini("servers.ini").Sections.ContainsSection("Second"));
