@@ -307,9 +307,9 @@ namespace BattleBot3
                     {
                         if (ban.KeyName == e.Data.Nick.Replace('-', '_') || ban.KeyName == mainCon.GetIrcUser(e.Data.Nick).Host.Replace('-', '_'))
                         {
-                            if (long.Parse(ban.Value.ToString()) == 0 || long.Parse(ban.Value.ToString()) > currentTime)
+                            if (long.Parse(ban.Value) == 0 || long.Parse(ban.Value) > currentTime)
                             {
-                                SendChannelMessage(e.Data.Nick + ": You are banned from the pickup bot " + (int.Parse(ban.Value.ToString()) <= 0 ? "permanently." : "until " + new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(ban.Value.ToString())).ToString() + "."), e.Data.Channel, Priority.Low);
+                                SendChannelMessage(e.Data.Nick + ": You are banned from the pickup bot " + (int.Parse(ban.Value) <= 0 ? "permanently." : "until " + new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(ban.Value)).ToString() + "."), e.Data.Channel, Priority.Low);
                                 return;
                             }
                         }
@@ -719,9 +719,8 @@ namespace BattleBot3
                 SendChannelMessage(e.Data.Nick + ": You are already in the pickup.", e.Data.Channel, Priority.Low);
                 return;
             }
-            foreach (Position constPos in currentGame.positions)
+            foreach (Position thisPos in currentGame.positions)
             {
-                Position thisPos = constPos;
                 if (thisPos.positionName.ToUpper() == parameters[1].ToUpper() || thisPos.positionName.ToUpper().StartsWith(parameters[1].ToUpper().Substring(0, 1)))
                 {
                     foreach (Position position in currentGame.positions)
@@ -1334,7 +1333,7 @@ namespace BattleBot3
                 {
                     try
                     {
-                        int n = int.Parse(parameters[1]);
+                        int.Parse(parameters[1]);
                         foreach (string chan in mainCon.GetChannels())
                         {
                             if (mainCon.GetChannelUser(chan, nick).IsOp)
@@ -1377,7 +1376,7 @@ namespace BattleBot3
                 {
                     try
                     {
-                        int n = int.Parse(parameters[1]);
+                        int.Parse(parameters[1]);
                         foreach (string chan in mainCon.GetChannels())
                         {
                             if (mainCon.GetChannelUser(chan, nick).IsOp && e.Data.Nick != nick)
@@ -3105,9 +3104,9 @@ namespace BattleBot3
                 mainForm.bansList.Items.Clear();
                 foreach (KeyData key in settings["bans"])
                 {
-                    string expiryDate = "exp. " + new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(key.Value.ToString())).ToString();
-                    if (int.Parse(key.Value.ToString()) == 0) expiryDate = "permanent";
-                    else if (new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(key.Value.ToString())) < DateTime.UtcNow) expiryDate = "EXPIRED";
+                    string expiryDate = "exp. " + new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(key.Value)).ToString();
+                    if (int.Parse(key.Value) == 0) expiryDate = "permanent";
+                    else if (new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(int.Parse(key.Value)) < DateTime.UtcNow) expiryDate = "EXPIRED";
                     mainForm.bansList.Items.Add(key.KeyName + " -- " + expiryDate);
                 }
             }));
@@ -3150,35 +3149,29 @@ namespace BattleBot3
             timeString = timeString.Replace("w", "w ");
             foreach (string component in timeString.Split(' '))
             {
-                string componentValue = "";
                 if (component.Contains('w'))
                 {
-                    componentValue = component.TrimEnd('w');
-                    totalSeconds += int.Parse(componentValue) * 604800;
+                    totalSeconds += int.Parse(component.TrimEnd('w')) * 604800;
                     continue;
                 }
                 else if (component.Contains('d'))
                 {
-                    componentValue = component.TrimEnd('d');
-                    totalSeconds += int.Parse(componentValue) * 86400;
+                    totalSeconds += int.Parse(component.TrimEnd('d')) * 86400;
                     continue;
                 }
                 else if (component.Contains('h'))
                 {
-                    componentValue = component.TrimEnd('h');
-                    totalSeconds += int.Parse(componentValue) * 3600;
+                    totalSeconds += int.Parse(component.TrimEnd('h')) * 3600;
                     continue;
                 }
                 else if (component.Contains('m'))
                 {
-                    componentValue = component.TrimEnd('m');
-                    totalSeconds += int.Parse(componentValue) * 60;
+                    totalSeconds += int.Parse(component.TrimEnd('m')) * 60;
                     continue;
                 }
                 else if (component.Contains('s'))
                 {
-                    componentValue = component.TrimEnd('s');
-                    totalSeconds += int.Parse(componentValue);
+                    totalSeconds += int.Parse(component.TrimEnd('s'));
                     continue;
                 }
             }
@@ -3364,9 +3357,8 @@ namespace BattleBot3
         private static void mainCon_OnChannelMessage(object sender, IrcEventArgs e)
         {
             // Strip out color and format messages
-            string command = e.Data.Message;
-            command = System.Text.RegularExpressions.Regex.Replace(e.Data.Message, FORMAT_COLOR + "[0-9]{0,2}(,[0-9]{1,2})?", string.Empty);
-            command = System.Text.RegularExpressions.Regex.Replace(command, "(" + FORMAT_BOLD + "|" + FORMAT_UNDERLINE + "|" + '\u0016' + ")", string.Empty);
+            string command = Regex.Replace(e.Data.Message, FORMAT_COLOR + "[0-9]{0,2}(,[0-9]{1,2})?", string.Empty);
+            command = Regex.Replace(command, "(" + FORMAT_BOLD + "|" + FORMAT_UNDERLINE + "|" + '\u0016' + ")", string.Empty);
             // Check for new players
             Player thisPlayer = null;
             foreach (Player player in playersList)
