@@ -912,28 +912,28 @@ namespace BattleBot3
                 SendChannelMessage("There is no pickup running currently.", e.Data.Channel, Priority.Low);
                 return;
             }
-            string string1 = "";
+            string slotsString = "";
             foreach (PositionStruct thisPosition in currentGame.gametype.positionArray)
             {
-                string1 += " " + FormatUnderline(FormatColor((thisPosition.position.EndsWith("s") ? thisPosition.position : thisPosition.position + "s"), "06"));
+                slotsString += " " + FormatUnderline(FormatColor((thisPosition.position.EndsWith("s") ? thisPosition.position : thisPosition.position + "s"), "06"));
                 bool needComma = false;
                 foreach (Position playerPosition in currentGame.positions)
                 {
                     if (playerPosition.positionName != thisPosition.position) continue;
-                    if (needComma) string1 += ",";
-                    string1 += " ";
+                    if (needComma) slotsString += ",";
+                    slotsString += " ";
                     if (playerPosition.player != null)
                     {
-                        if (playerPosition.player == currentGame.owner) string1 += FormatBold(playerPosition.player.nick);
-                        else string1 += playerPosition.player.nick;
+                        if (playerPosition.player == currentGame.owner) slotsString += FormatBold(playerPosition.player.nick);
+                        else slotsString += playerPosition.player.nick;
                     }
-                    else string1 += "-/-";
+                    else slotsString += "-/-";
                     needComma = true;
                 }
             }
             string teams = FormatColor(currentGame.teams + " team ", "07");
             if (currentGame.teams <= 1) teams = FormatColor("FFA ", "07");
-            SendChannelMessage(FormatBold("Pickup:") + " " + teams + FormatColor(currentGame.gametype.name, "03") + " on " + FormatColor(currentGame.map, "03") + " " + FormatColor("(" + currentGame.FilledSlots() + "/" + currentGame.TotalSlots() + ")", "10") + " ::" + string1, e.Data.Channel, Priority.Low);
+            SendChannelMessage(FormatBold("Pickup:") + " " + teams + FormatColor(currentGame.gametype.name, "03") + " on " + FormatColor(currentGame.map, "03") + " " + FormatColor("(" + currentGame.FilledSlots() + "/" + currentGame.TotalSlots() + ")", "10") + " ::" + slotsString, e.Data.Channel, Priority.Low);
         }
         /// <summary>
         /// Shows a quickstatus of the current pickup, if one exists.

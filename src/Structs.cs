@@ -52,11 +52,11 @@ namespace BattleBot3
 	}
 	
 	
-	public class IrcEventArgsClone2
+	public class IrcMessageDataClone
 	{
 		public string Nick { get; private set; }
 		public string Channel { get; private set; }
-		public IrcEventArgsClone2(string nick, string channel)
+		public IrcMessageDataClone(string nick, string channel)
 		{
 			Nick = nick;
 			Channel = channel;
@@ -67,10 +67,10 @@ namespace BattleBot3
 	/// </summary>
 	public class IrcEventArgsClone
 	{
-		public IrcEventArgsClone2 Data { get; private set; }
+		public IrcMessageDataClone Data { get; private set; }
 		public IrcEventArgsClone(string nick, string channel)
 		{
-			Data = new IrcEventArgsClone2(nick, channel);
+			Data = new IrcMessageDataClone(nick, channel);
 		}
 	}
 }
