@@ -3029,7 +3029,7 @@ namespace BattleBot3
             {
                 mainForm.botSettingsAllowMapvotesCheckBox.Checked = bool.Parse(settings["main"]["allowmapvotes"]);
             }));
-            mainForm.botSettingsAllowMapvotesCheckBox.Invoke(new MethodInvoker(() =>
+            mainForm.botSettingsOwnersModeCheckBox.Invoke(new MethodInvoker(() =>
             {
                 mainForm.botSettingsOwnersModeCheckBox.Checked = bool.Parse(settings["main"]["ownersmode"]);
             }));
