@@ -10,7 +10,7 @@ namespace BattleBot3.Tests
 	{
 		public AutomaticTests(Bot bot) : base(bot) { }
 
-		// Job 31: an unfilled pickup is cancelled after pickuptimeout, counted from its own start,
+		// An unfilled pickup is cancelled after pickuptimeout, counted from its own start,
 		// not from that of a pickup cancelled before it.
 		[Fact]
 		public void UnfilledPickupTimesOut()
@@ -27,7 +27,7 @@ namespace BattleBot3.Tests
 			Assert.Null(Program.currentGame);
 		}
 
-		// Job 32: a player who parts or is kicked leaves the pickup; an owner who leaves hands
+		// A player who parts or is kicked leaves the pickup; an owner who leaves hands
 		// ownership on.
 		[Fact]
 		public void PlayersWhoPartOrAreKickedLeaveAndOwnershipMovesOn()
@@ -50,7 +50,7 @@ namespace BattleBot3.Tests
 			}
 		}
 
-		// Job 33: flood control refuses a repeated command and kicks (the bot being op) after
+		// Flood control refuses a repeated command and kicks (the bot being op) after
 		// 4 more commands within 6 s.
 		[Fact]
 		public void FloodControlWarnsOnRepeatAndKicksFastCommands()
@@ -72,7 +72,7 @@ namespace BattleBot3.Tests
 			}
 		}
 
-		// Job 33's second limit: 7 commands within 20 s, though never 4 within 6 s.
+		// Flood control's second limit: 7 commands within 20 s, though never 4 within 6 s.
 		[Fact]
 		public void FloodControlKicksSevenCommandsInTwentySeconds()
 		{
@@ -94,7 +94,7 @@ namespace BattleBot3.Tests
 			}
 		}
 
-		// Job 34: the two-hourly tip, the note to a player joining while a pickup runs, a nick
+		// The two-hourly tip, the note to a player joining while a pickup runs, a nick
 		// change that follows the player, and PING answered.
 		[Fact]
 		public void TipJoinNoteNickChangeAndPing()

@@ -7,7 +7,7 @@ namespace BattleBot3.Tests
 	{
 		public CommandTests(Bot bot) : base(bot) { }
 
-		// Job 10: !new starts a pickup with the sender as owner.
+		// !new starts a pickup with the sender as owner.
 		[Fact]
 		public void NewStartsPickupWithSenderAsOwner()
 		{
@@ -17,7 +17,7 @@ namespace BattleBot3.Tests
 			Assert.Equal("p1", Program.currentGame.owner.nick);
 		}
 
-		// Job 10's refusals: too few words, unknown gametype or server, a server without the
+		// !new's refusals: too few words, unknown gametype or server, a server without the
 		// gametype, a map off the list with forcemaps, non-ops with nonopsmakepickup off, a second pickup.
 		[Fact]
 		public void NewRefusesBadRequests()
@@ -53,7 +53,7 @@ namespace BattleBot3.Tests
 			}
 		}
 
-		// Job 11: !join enters the sender at a position named by its first letter; an empty
+		// !join enters the sender at a position named by its first letter; an empty
 		// position (two spaces) takes a free one.
 		[Fact]
 		public void JoinEntersSenderAtPosition()
@@ -66,7 +66,7 @@ namespace BattleBot3.Tests
 			p3.Wait("You have been entered into the pickup as position Attack");
 		}
 
-		// Job 11's refusals: no pickup, already in, unknown position, no free slot of a position.
+		// !join's refusals: no pickup, already in, unknown position, no free slot of a position.
 		[Fact]
 		public void JoinRefusesWithoutPickupTwiceUnknownPositionAndFullPosition()
 		{
@@ -82,7 +82,7 @@ namespace BattleBot3.Tests
 			Assert.Null(Slot("p3"));
 		}
 
-		// Job 12: !leave takes the sender out; a second time it is refused.
+		// !leave takes the sender out; a second time it is refused.
 		[Fact]
 		public void RemoveTakesSenderOut()
 		{
@@ -94,7 +94,7 @@ namespace BattleBot3.Tests
 			p2.Wait("p2: You are not in the pickup.");
 		}
 
-		// Job 13: !status gives every slot, !q the short line.
+		// !status gives every slot, !q the short line.
 		[Fact]
 		public void StatusListsSlotsAndQuickstatusIsShort()
 		{
@@ -105,7 +105,7 @@ namespace BattleBot3.Tests
 			p2.Wait("Current pickup status: CTF on ??? (TBD): (1/4) ...Use !status to view the full pickup status.");
 		}
 
-		// Job 14: the owner sets the map with !map; in ownersmode others may not.
+		// The owner sets the map with !map; in ownersmode others may not.
 		[Fact]
 		public void MapIsSetByOwnerOnly()
 		{
@@ -117,7 +117,7 @@ namespace BattleBot3.Tests
 			Assert.Equal("lava", Program.currentGame.map);
 		}
 
-		// Job 14's rules: forcemaps keeps the map on the list; no !map during a mapvote, nor after
+		// !map's rules: forcemaps keeps the map on the list; no !map during a mapvote, nor after
 		// one unless as admin.
 		[Fact]
 		public void MapRefusedOffListDuringAndAfterMapvoteUnlessAdmin()
@@ -138,7 +138,7 @@ namespace BattleBot3.Tests
 			op.Wait("Current pickup status: CTF on bridge");
 		}
 
-		// Job 15: !mode moves the pickup and its players to another gametype.
+		// !mode moves the pickup and its players to another gametype.
 		[Fact]
 		public void ModeMovesPickupAndPlayers()
 		{
@@ -149,7 +149,7 @@ namespace BattleBot3.Tests
 			Assert.Equal("Player", Slot("p2").positionName);
 		}
 
-		// Job 16: !changeserv changes the pickup's server; an unknown one is refused.
+		// !changeserv changes the pickup's server; an unknown one is refused.
 		[Fact]
 		public void ChangeservChangesServer()
 		{
@@ -170,7 +170,7 @@ namespace BattleBot3.Tests
 			}
 		}
 
-		// Job 17: !ip gives the pickup's server, or a server's details; with allowipcommand off
+		// !ip gives the pickup's server, or a server's details; with allowipcommand off
 		// only admins get them, privately.
 		[Fact]
 		public void IpShowsServerAndHidesAddressWhenNotAllowed()
@@ -188,7 +188,7 @@ namespace BattleBot3.Tests
 			op.Wait("opper: The details were sent to you in private.");
 		}
 
-		// Job 18: !addserver adds a server to servers.ini; refused when allowaddservers is off.
+		// !addserver adds a server to servers.ini; refused when allowaddservers is off.
 		[Fact]
 		public void AddserverAddsServerToIni()
 		{
@@ -210,7 +210,7 @@ namespace BattleBot3.Tests
 			}
 		}
 
-		// Job 19: !owner shows the owner, !give hands ownership over.
+		// !owner shows the owner, !give hands ownership over.
 		[Fact]
 		public void OwnerShowsAndGiveHandsOver()
 		{
@@ -222,7 +222,7 @@ namespace BattleBot3.Tests
 			Assert.Equal("p2", Program.currentGame.owner.nick);
 		}
 
-		// Job 20: !cancel ends the pickup.
+		// !cancel ends the pickup.
 		[Fact]
 		public void CancelEndsPickup()
 		{
@@ -251,7 +251,7 @@ namespace BattleBot3.Tests
 			Assert.NotNull(Program.currentGame);
 		}
 
-		// Job 21: !start starts a pickup before it is full when its layout makes balanced teams;
+		// !start starts a pickup before it is full when its layout makes balanced teams;
 		// with no minimumwait the pickup is cleared once the teams are announced.
 		[Fact]
 		public void StartBeginsBalancedPickupBeforeFull()
@@ -266,7 +266,7 @@ namespace BattleBot3.Tests
 			op.Wait("A new pickup may now be started with !new.");
 		}
 
-		// Job 21's rule: a layout that would not make balanced teams is refused.
+		// !start's rule: a layout that would not make balanced teams is refused.
 		[Fact]
 		public void StartRefusesUnbalancedLayout()
 		{
@@ -275,7 +275,7 @@ namespace BattleBot3.Tests
 			p1.Wait("p1: The current pickup layout would not create 2 balanced teams.");
 		}
 
-		// Job 22: a full pickup starts by itself: teams announced, each player gets the server
+		// A full pickup starts by itself: teams announced, each player gets the server
 		// privately, lastpu recorded, the note sent, and after minimumwait a new pickup may start.
 		[Fact]
 		public void FullPickupStartsByItself()
@@ -293,7 +293,7 @@ namespace BattleBot3.Tests
 			Assert.Null(Program.currentGame);
 		}
 
-		// Job 23: captains are chosen from those who typed !captain, the channel is moderated and
+		// Captains are chosen from those who typed !captain, the channel is moderated and
 		// captains voiced, they pick in turn, the last open player is assigned, teams announced.
 		[Fact]
 		public void CaptainsPickTeams()
@@ -326,7 +326,7 @@ namespace BattleBot3.Tests
 			Assert.Equal(second.teamID, Slot("p4").player.teamID);
 		}
 
-		// Job 23's rules: a pick that matches two open players or none is refused; !forcepick (op)
+		// !pick's rules: a pick that matches two open players or none is refused; !forcepick (op)
 		// picks for the captain.
 		[Fact]
 		public void PickRefusesAmbiguousAndUnknownAndForcepickPicksForCaptain()
@@ -355,7 +355,7 @@ namespace BattleBot3.Tests
 			Assert.Equal(Program.captainsList[0].teamID, Slot(open).player.teamID);
 		}
 
-		// Job 24: !vote starts a mapvote and votes; after mapvotetime the results are announced,
+		// !vote starts a mapvote and votes; after mapvotetime the results are announced,
 		// most votes first, and the map set.
 		[Fact]
 		public void VoteStartsMapvoteAndSetsWinningMap()
@@ -375,7 +375,7 @@ namespace BattleBot3.Tests
 			Bot.Until(() => Program.currentGame.map == "FACE");
 		}
 
-		// Job 25: !need is refused while a pickup fills, calls for substitutes after it started,
+		// !need is refused while a pickup fills, calls for substitutes after it started,
 		// and is refused again within a minute. A cancel during minimumwait stops its timer, so
 		// the next pickup stays.
 		[Fact]
@@ -398,7 +398,7 @@ namespace BattleBot3.Tests
 			Assert.NotNull(Program.currentGame);
 		}
 
-		// Job 26: !pro notices the channel of free slots, at most once per promotewait.
+		// !pro notices the channel of free slots, at most once per promotewait.
 		[Fact]
 		public void PromoteNoticesFreeSlotsOncePerWait()
 		{
@@ -409,7 +409,7 @@ namespace BattleBot3.Tests
 			p2.Wait("p2: You cannot promote more than once every 5m.");
 		}
 
-		// Job 27: !last, !list gametypes|maps|servers|bans, !help and !version answer.
+		// !last, !list gametypes|maps|servers|bans, !help and !version answer.
 		[Fact]
 		public void LastListHelpAndVersionAnswer()
 		{
@@ -429,7 +429,7 @@ namespace BattleBot3.Tests
 			p1.Wait("p1: BattleBot IRC pickup bot");
 		}
 
-		// Job 28: ops use !say, !topic, !forceadd and !forcerem; non-ops are refused.
+		// Ops use !say, !topic, !forceadd and !forcerem; non-ops are refused.
 		[Fact]
 		public void OpCommandsWorkForOpsOnly()
 		{
@@ -448,7 +448,7 @@ namespace BattleBot3.Tests
 			Assert.Null(Slot("p2"));
 		}
 
-		// Job 29: an op's !ban is saved in [bans] and refuses the nick's (and host's) commands
+		// An op's !ban is saved in [bans] and refuses the nick's (and host's) commands
 		// until !unban; non-ops may not ban.
 		[Fact]
 		public void BanRefusesBannedPlayerUntilUnban()
@@ -473,7 +473,7 @@ namespace BattleBot3.Tests
 			p4.Wait("There is no pickup running currently.");
 		}
 
-		// Job 29's banbans: a permanent ban sets +b and kicks.
+		// !ban with banbans: a permanent ban sets +b and kicks.
 		[Fact]
 		public void PermanentBanWithBanbansSetsBanAndKicks()
 		{
@@ -494,7 +494,7 @@ namespace BattleBot3.Tests
 			}
 		}
 
-		// Job 30: !admin from a non-op is refused; from an op it forces the command.
+		// !admin from a non-op is refused; from an op it forces the command.
 		[Fact]
 		public void AdminPrefixForcesCommandsForOpsOnly()
 		{

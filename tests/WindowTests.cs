@@ -15,7 +15,7 @@ namespace BattleBot3.Tests
 			return bot.UI(() => list.Items.Cast<object>().Select(item => item.ToString()).ToArray());
 		}
 
-		// Job 1: the window opens with the welcome line and the ini files' contents.
+		// The window opens with the welcome line and the ini files' contents.
 		[Fact]
 		public void StartShowsWelcomeSettingsGametypesServersAndBans()
 		{
@@ -25,7 +25,7 @@ namespace BattleBot3.Tests
 			Assert.Contains("Local", Items(bot.Form.serversList));
 		}
 
-		// Jobs 2 and 3: Disconnect quits and frees the Change button; the dialog saves the
+		// Disconnect quits and frees the Change button; the dialog saves the
 		// connection into settings.ini and the label; Connect joins again.
 		[Fact]
 		public void DisconnectChangeConnectionAndConnectAgain()
@@ -48,7 +48,7 @@ namespace BattleBot3.Tests
 			Assert.False(bot.UI(() => bot.Form.botSettingsConnectionChangeButton.Enabled));
 		}
 
-		// Job 4: Save settings writes the boxes into settings.ini [main], and the bot obeys them.
+		// Save settings writes the boxes into settings.ini [main], and the bot obeys them.
 		[Fact]
 		public void SaveSettingsWritesIniAndBotObeysThem()
 		{
@@ -85,7 +85,7 @@ namespace BattleBot3.Tests
 			return dialog;
 		}
 
-		// Job 5: the Servers tab adds, edits and deletes servers; servers.ini and the list follow.
+		// The Servers tab adds, edits and deletes servers; servers.ini and the list follow.
 		[Fact]
 		public void ServersTabAddsEditsAndDeletesServers()
 		{
@@ -128,8 +128,8 @@ namespace BattleBot3.Tests
 			Assert.DoesNotContain("Second", Items(bot.Form.serversList));
 		}
 
-		// Job 5's checks: a name with a character other than a letter, digit or underscore, and an
-		// empty address, are refused with an error box.
+		// The server dialog's checks: a name with a character other than a letter, digit or
+		// underscore, and an empty address, are refused with an error box.
 		[Fact]
 		public void ServerEditFormRefusesBadNameAndEmptyAddress()
 		{
@@ -148,7 +148,7 @@ namespace BattleBot3.Tests
 			Assert.Equal(new[] { "Local" }, bot.Ini("servers.ini").Sections.Select(section => section.SectionName).ToArray());
 		}
 
-		// Job 6: deleting a gametype takes it out of gametypes.ini and the list.
+		// Deleting a gametype takes it out of gametypes.ini and the list.
 		[Fact]
 		public void GametypesTabDeletesGametype()
 		{
@@ -165,7 +165,7 @@ namespace BattleBot3.Tests
 			Assert.Equal(new[] { "CTF", "TDM" }, Items(bot.Form.gametypesList));
 		}
 
-		// Job 7: the Bans tab lists each ban with its expiry; only a ban whose time has passed
+		// The Bans tab lists each ban with its expiry; only a ban whose time has passed
 		// reads EXPIRED.
 		[Fact]
 		public void BansTabShowsExpiredAndPermanentBans()
@@ -189,7 +189,7 @@ namespace BattleBot3.Tests
 			Bot.Until(() => Items(bot.Form.bansList).Length == 0);
 		}
 
-		// Job 8: the Current Pickup tab starts a pickup, force adds and force removes a player,
+		// The Current Pickup tab starts a pickup, force adds and force removes a player,
 		// and its label follows.
 		[Fact]
 		public void CurrentPickupTabStartsForceAddsAndForceRemoves()
@@ -221,7 +221,7 @@ namespace BattleBot3.Tests
 			Bot.Until(() => label() == "(0/4) CTF on lava");
 		}
 
-		// Job 9: with show raws ticked the status window shows the lines read and written;
+		// With show raws ticked the status window shows the lines read and written;
 		// unticked, only the bot's own messages.
 		[Fact]
 		public void StatusWindowShowsRawLinesOnlyWhenTicked()
