@@ -48,12 +48,9 @@ namespace BattleBot3
 			this.gametypes = gametypes;
 			this.gametypesArray = gametypes.Split(',');
 
-			bool our = false;
-			// The section name is compared with the new name. If a section with that name already
-			// exists (this server's own, as a rename to another's is refused), its keys are
-			// overwritten in place.
-			foreach (IniParser.Model.SectionData Data in Program.servers.Sections)
-				if (Data.SectionName == name) { our = true; break; }
+			// If a section with the new name already exists (this server's own, as a rename to
+			// another's is refused), its keys are overwritten in place.
+			bool our = Program.servers.Sections.ContainsSection(name);
 			if (!our)
 			{
 				// A rename drops the old section before the new one is added, so the file never
