@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace BattleBot3.Tests
@@ -387,6 +388,8 @@ namespace BattleBot3.Tests
 			p1.Wait("p1: The !need command is only to be used after a pickup has filled");
 			p1.Say("!start");
 			op.Wait("Now starting: CTF");
+			// !need is taken once the pickup's clearing is timed, a moment after that line.
+			Bot.Until(() => typeof(Program).GetField("clearPickupTimer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null);
 			p3.Say("!sub 2");
 			op.Wait("NOTICE #pickup :2 new player(s) needed to substitute afk/awol players! Join 127.0.0.1:27960 (pass: secret) now!");
 			p3.Say("!need");
