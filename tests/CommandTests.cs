@@ -291,7 +291,7 @@ namespace BattleBot3.Tests
 			Assert.StartsWith("a CTF with 4 players on ", bot.Ini("settings.ini")["main"]["lastpu"]);
 			op.Wait(Program.settings["main"]["pickupnote"]);
 			op.Wait("A new pickup may now be started with !new.");
-			Assert.Null(Program.currentGame);
+			Bot.Until(() => Program.currentGame == null);
 		}
 
 		// Captains are chosen from those who typed !captain, the channel is moderated and
